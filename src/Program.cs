@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.Globalization;
 using System.Linq;
 using System.Runtime.InteropServices;
+using System.Text.RegularExpressions;
 namespace ExecuterSansFenetre
 {
 	internal class Program
@@ -89,15 +90,15 @@ Arguments:
 				return argumentsRestants;
 			}
 			// Skips the leading options, then the executable name itself. For "/d prog x y" this
-			// gives "\"x\" \"y\"". Each argument is wrapped in quotes but inner quotes are not
-			// escaped.
+			// gives "\"x\" \"y\"". Each argument is wrapped in quotes; its inner quotes, and the
+			// backslashes before them or at its end, are escaped.
 			var argumentsTraiter =
 					(
 					from a
 					in
 						arguments.SkipWhile(a => a.StartsWith("/")).Skip(1)
 					select
-						string.Format(CultureInfo.InvariantCulture, "\"{0}\"", a)
+						string.Format(CultureInfo.InvariantCulture, "\"{0}\"", Regex.Replace(a, @"(\\*)(?=""|\z)", "$1$1").Replace("\"", "\\\""))
 					);
 			argumentsRestants = string.Join(" ", argumentsTraiter);
 			return argumentsRestants;

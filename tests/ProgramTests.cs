@@ -45,6 +45,8 @@ namespace ExecuterSansFenetre.Tests
 		public void DebugAfficheLigneCommandeAvantSortie()
 		{
 			Assert.Equal((0, "sh \"-c\" \"echo $0\" \"/a\"\n/a\n"), Executer("/a", "/d", "sh", "-c", "echo $0", "/a"));
+			// A directory path ending in a backslash and an inner quote reach the executable unchanged.
+			Assert.Equal((0, "dir\\|a\"b"), Executer("/a", "sh", "-c", "printf '%s|%s' \"$0\" \"$1\"", "dir\\", "a\"b"));
 		}
 		[Fact]
 		public void ErreursNomExecutableEtExecution()
