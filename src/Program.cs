@@ -50,8 +50,7 @@ Arguments:
 			{
 				// Option parsing stops at the first argument without a leading "/"; anything after
 				// it, even "/a", belongs to the executable and is not read as an option.
-				bool quandexpression = argument.StartsWith("/");
-				if (!quandexpression)
+				if (!argument.StartsWith("/"))
 				{
 					return;
 				}
