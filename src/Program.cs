@@ -136,7 +136,7 @@ Arguments:
 						Arguments = argumentsRestants,
 						FileName = nomExecutable
 					};
-			using (var process = new System.Diagnostics.Process())
+			using (var process = new Process())
 			{
 				process.StartInfo = psi;
 				try
